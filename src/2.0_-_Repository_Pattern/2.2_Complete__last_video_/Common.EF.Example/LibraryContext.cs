@@ -32,6 +32,7 @@ public class SQLiteConfiguration : DbConfiguration
     public SQLiteConfiguration()
     {
         SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
+        SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
         SetProviderServices("System.Data.SQLite", (DbProviderServices)SQLiteProviderFactory.Instance.GetService(typeof(DbProviderServices)));
         SetDatabaseInitializer<LibraryContext>(null);
     }

@@ -25,17 +25,17 @@ using (var books = new GenericNoIDDatabaseRepository<LibraryContext, Book>())
     }
     catch (Exception ex)
     {
-        Console.WriteLine("Insert without a name: " + ex.Message);
+        Console.WriteLine("Invalid insert: " + ex.Message);
     }
 }
 using var reader = new GenericNoIDDatabaseRepository<LibraryContext, Book>();
-foreach (var row in reader.GetAll(new[] { "Author" }))
+foreach (var row in reader.GetAll(["Author"]))
     Console.WriteLine($"GetAll: {row.Title} by {row.Author.Name}");
-foreach (var row in reader.GetBy(b => b.Title == "Earthsea", new[] { "Author" }))
+foreach (var row in reader.GetBy(b => b.Title == "Earthsea", ["Author"]))
     Console.WriteLine($"GetBy: {row.Title} by {row.Author.Name}");
 foreach (var id in reader.SelectDistinct(b => b.AuthorID))
     Console.WriteLine($"SelectDistinct: {id}");
-foreach (var a in reader.SelectDistinct(b => b.Author, new[] { "Books" }))
+foreach (var a in reader.SelectDistinct(b => b.Author, ["Books"]))
     Console.WriteLine($"SelectDistinct: {a.Name}, {a.Books.Count} books");
 reader.Delete(reader.GetBy(b => b.Title == "Earthsea").Single());
 reader.Save();

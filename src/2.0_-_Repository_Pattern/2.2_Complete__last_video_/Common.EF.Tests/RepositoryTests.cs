@@ -12,8 +12,8 @@ using Books = GenericNoIDDatabaseRepository<LibraryContext, Book>;
 
 public class RepositoryTests
 {
-    private readonly Author _author = new Author { ID = Guid.NewGuid(), Name = "Le Guin" };
-    private readonly Book _book = new Book { ID = Guid.NewGuid(), Title = "Lathe" };
+    private readonly Author _author = new() { ID = Guid.NewGuid(), Name = "Le Guin" };
+    private readonly Book _book = new() { ID = Guid.NewGuid(), Title = "Lathe" };
 
     public RepositoryTests()
     {
@@ -43,14 +43,14 @@ public class RepositoryTests
     public void GetAllLoadsTheIncludePath()
     {
         using var books = new Books();
-        Assert.Equal(new[] { "Le Guin", "Le Guin" }, books.GetAll(new[] { "Author" }).Select(b => b.Author?.Name));
+        Assert.Equal(new[] { "Le Guin", "Le Guin" }, books.GetAll(["Author"]).Select(b => b.Author?.Name));
     }
 
     [Fact]
     public void GetByReturnsOnlyMatches()
     {
         using var books = new Books();
-        Assert.Equal(new[] { "Le Guin" }, books.GetBy(b => b.Title == "Lathe", new[] { "Author" }).Select(b => b.Author?.Name));
+        Assert.Equal(new[] { "Le Guin" }, books.GetBy(b => b.Title == "Lathe", ["Author"]).Select(b => b.Author?.Name));
     }
 
     [Fact]
@@ -58,7 +58,7 @@ public class RepositoryTests
     {
         using var books = new Books();
         Assert.Equal(new[] { _author.ID }, books.SelectDistinct(b => b.AuthorID));
-        Assert.Equal(2, books.SelectDistinct(b => b.Author, new[] { "Books" }).Single().Books?.Count);
+        Assert.Equal(2, books.SelectDistinct(b => b.Author, ["Books"]).Single().Books?.Count);
     }
 
     [Fact]
