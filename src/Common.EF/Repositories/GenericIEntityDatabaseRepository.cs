@@ -1,4 +1,3 @@
-using Common.EF.Repositories;
 using System.Data.Entity;
 using System.Data.Entity.Migrations;
 
